@@ -6,7 +6,6 @@ using San_Andreas_TrashMaster.Enums;
 using San_Andreas_TrashMaster.Garage;
 using San_Andreas_TrashMaster.Menus;
 using San_Andreas_TrashMaster.Routes;
-using San_Andreas_TrashMaster.SDK;
 using San_Andreas_TrashMaster.Util;
 using Rage;
 using Rage.Attributes;

@@ -5,7 +5,6 @@ using System.IO;
 using System.Windows.Forms;
 using RAGENativeUI;
 using RAGENativeUI.Elements;
-using RAGENativeUI.PauseMenu;
 using Rage;
 using Rage.Native;
 using San_Andreas_TrashMaster.Bases;
@@ -78,14 +77,14 @@ namespace San_Andreas_TrashMaster
         {
             try {
                 // Make sure the folder exists before anything is read from or written to it.
-                if (!Directory.Exists("Plugins\\SanAndreasTrashMaster\\Settings")) Directory.CreateDirectory("Plugins\\SanAndreasTrashMaster\\Settings");
+                if (!Directory.Exists("Plugins/SanAndreasTrashMaster/Settings")) Directory.CreateDirectory("Plugins/SanAndreasTrashMaster/Settings");
 
-                string path = "Plugins\\SanAndreasTrashMaster\\Settings\\Settings.xml";
+                string path = "Plugins/SanAndreasTrashMaster/Settings/Settings.xml";
 
                 if (File.Exists(path)) {
                     // XMLParser takes a path relative to the plugin folder and without extension,
                     // so "Settings\Settings" maps to the full path above.
-                    Settings = XMLParser.LoadFromXML<Settings>("Settings\\" + Path.GetFileNameWithoutExtension(path));
+                    Settings = XMLParser.LoadFromXML<Settings>("Settings/" + Path.GetFileNameWithoutExtension(path));
                 } else {
                     Game.DisplayNotification("~g~San Andreas TrashMaster: Settings file doesn't exists, creating new default settings file");
                     Logger.LogTrivial("Creating default settings");
@@ -105,7 +104,7 @@ namespace San_Andreas_TrashMaster
         /// </summary>
         public static void CreateDefaultSettings()
         {
-            string path = "Plugins\\SanAndreasTrashMaster\\Settings\\Settings.xml";
+            string path = "Plugins/SanAndreasTrashMaster/Settings/Settings.xml";
 
             // Delete first so the save below writes a fresh file.
             if (File.Exists(path)) File.Delete(path);
@@ -134,7 +133,7 @@ namespace San_Andreas_TrashMaster
             Settings.StatsTextColor = new ColorValues(System.Drawing.Color.White);
             Settings.StatsTextBackgroundColor = new ColorValues(185, System.Drawing.Color.Black);
 
-            XMLParser.SaveToXML<Settings>(Settings, @"Settings\Settings");
+            XMLParser.SaveToXML<Settings>(Settings, "Settings/Settings");
         }
 
         /// <summary>
@@ -152,10 +151,10 @@ namespace San_Andreas_TrashMaster
                 Bases.Add(Base.DefaultBase3);
                 Bases.Add(Base.DefaultBase4);
 
-                if (Directory.Exists("Plugins\\SanAndreasTrashMaster\\Bases")) {
-                    string[] files = Directory.GetFiles("Plugins\\SanAndreasTrashMaster\\Bases", "*.xml");
+                if (Directory.Exists("Plugins/SanAndreasTrashMaster/Bases")) {
+                    string[] files = Directory.GetFiles("Plugins/SanAndreasTrashMaster/Bases", "*.xml");
                     foreach (string path in files) {
-                        Bases.Add(XMLParser.LoadFromXML<Base>("Bases\\" + Path.GetFileNameWithoutExtension(path)));
+                        Bases.Add(XMLParser.LoadFromXML<Base>("Bases/" + Path.GetFileNameWithoutExtension(path)));
                     }
                 }
 
@@ -285,7 +284,7 @@ namespace San_Andreas_TrashMaster
         public static void LoadRoutes()
         {
             // Without the Routes folder this returns early and Routes stays null.
-            if (!Directory.Exists("Plugins\\SanAndreasTrashMaster\\Routes")) {
+            if (!Directory.Exists("Plugins/SanAndreasTrashMaster/Routes")) {
                 Game.DisplayNotification("~r~San Andreas TrashMaster:~n~Unable to locate the folder Plugins\\SanAndreasTrashMaster\\Routes. Can't load the routes");
                 return;
             }
@@ -293,11 +292,11 @@ namespace San_Andreas_TrashMaster
             try {
                 // This check is always false here, because a missing folder already returned
                 // above.
-                if (!Directory.Exists("Plugins\\SanAndreasTrashMaster\\Routes")) Directory.CreateDirectory("Plugins\\SanAndreasTrashMaster\\Routes");
+                if (!Directory.Exists("Plugins/SanAndreasTrashMaster/Routes")) Directory.CreateDirectory("Plugins/SanAndreasTrashMaster/Routes");
 
                 Routes = new List<Route>();
 
-                string[] files = Directory.GetFiles("Plugins\\SanAndreasTrashMaster\\Routes", "*.xml");
+                string[] files = Directory.GetFiles("Plugins/SanAndreasTrashMaster/Routes", "*.xml");
 
                 // With no route files the plugin unloads itself after a one-second pause.
                 if (files == null || files.Length == 0) {
@@ -310,7 +309,7 @@ namespace San_Andreas_TrashMaster
                 }
 
                 foreach (string path in files) {
-                    Routes.Add(new Route(XMLParser.LoadFromXML<RouteBase>("Routes\\" + Path.GetFileNameWithoutExtension(path))));
+                    Routes.Add(new Route(XMLParser.LoadFromXML<RouteBase>("Routes/" + Path.GetFileNameWithoutExtension(path))));
                 }
 
                 Logger.LogTrivial($"{Routes.Count} routes loaded");
@@ -332,10 +331,10 @@ namespace San_Andreas_TrashMaster
                 Garages.Add(San_Andreas_TrashMaster.Garage.Garage.DefaultGarage);
                 Garages.Add(San_Andreas_TrashMaster.Garage.Garage.DefaultGarage2);
 
-                if (Directory.Exists("Plugins\\SanAndreasTrashMaster\\Garages")) {
-                    string[] files = Directory.GetFiles("Plugins\\SanAndreasTrashMaster\\Garages", "*.xml");
+                if (Directory.Exists("Plugins/SanAndreasTrashMaster/Garages")) {
+                    string[] files = Directory.GetFiles("Plugins/SanAndreasTrashMaster/Garages", "*.xml");
                     foreach (string path in files) {
-                        Garages.Add(XMLParser.LoadFromXML<San_Andreas_TrashMaster.Garage.Garage>("Garages\\" + Path.GetFileNameWithoutExtension(path)));
+                        Garages.Add(XMLParser.LoadFromXML<San_Andreas_TrashMaster.Garage.Garage>("Garages/" + Path.GetFileNameWithoutExtension(path)));
                     }
                 }
                 Logger.LogTrivial($"{Garages.Count} garages loaded");

@@ -40,17 +40,17 @@ namespace San_Andreas_TrashMaster
         {
             try
             {
-                if (!Directory.Exists("Plugins\\SanAndreasTrashMaster\\Save"))
-                    Directory.CreateDirectory("Plugins\\SanAndreasTrashMaster\\Save");
+                if (!Directory.Exists("Plugins/SanAndreasTrashMaster/Save"))
+                    Directory.CreateDirectory("Plugins/SanAndreasTrashMaster/Save");
 
-                List<string> saveFiles = Directory.GetFiles("Plugins\\SanAndreasTrashMaster\\Save", "Save.xml").ToList();
+                List<string> saveFiles = Directory.GetFiles("Plugins/SanAndreasTrashMaster/Save", "Save.xml").ToList();
                 // FirstOrDefault returns null when no Save.xml was found, and File.Exists(null) is
                 // false, so that case falls through to creating a new save.
                 if (File.Exists(saveFiles.FirstOrDefault()))
                 {
                     // The path passed here is relative to the XMLParser base folder and has no
                     // extension, because LoadFromXML adds both.
-                    _save = XMLParser.LoadFromXML<Save>("Save\\" + Path.GetFileNameWithoutExtension(saveFiles.FirstOrDefault()));
+                    _save = XMLParser.LoadFromXML<Save>("Save/" + Path.GetFileNameWithoutExtension(saveFiles.FirstOrDefault()));
 
                     Globals.Money = _save.Money;
                     Globals.TimesAsDriver = _save.PlayedTimesAsDriver;
@@ -121,22 +121,22 @@ namespace San_Andreas_TrashMaster
 
         public static void Save()
         {
-            if (!Directory.Exists("Plugins\\SanAndreasTrashMaster\\Save"))
-                Directory.CreateDirectory("Plugins\\SanAndreasTrashMaster\\Save");
+            if (!Directory.Exists("Plugins/SanAndreasTrashMaster/Save"))
+                Directory.CreateDirectory("Plugins/SanAndreasTrashMaster/Save");
 
             try
             {
                 Logger.LogTrivial("Saving");
-                if (File.Exists("Plugins\\SanAndreasTrashMaster\\Save\\Save.xml"))
+                if (File.Exists("Plugins/SanAndreasTrashMaster/Save/Save.xml"))
                 {
                     // The file is deleted before writing, so a failure during serialization leaves
                     // no save on disk at all.
-                    File.Delete("Plugins\\SanAndreasTrashMaster\\Save\\Save.xml");
-                    XMLParser.SaveToXML<Save>(_save, "Save\\Save");
+                    File.Delete("Plugins/SanAndreasTrashMaster/Save/Save.xml");
+                    XMLParser.SaveToXML<Save>(_save, "Save/Save");
                 }
-                else if (!File.Exists("Plugins\\SanAndreasTrashMaster\\Save\\Save.xml"))
+                else if (!File.Exists("Plugins/SanAndreasTrashMaster/Save/Save.xml"))
                 {
-                    XMLParser.SaveToXML<Save>(_save, "Save\\Save");
+                    XMLParser.SaveToXML<Save>(_save, "Save/Save");
                 }
             }
             catch (Exception ex)

@@ -9,7 +9,7 @@ namespace San_Andreas_TrashMaster
         /// <summary>
         /// Every fileName is relative to this folder and given without the ".xml" extension.
         /// </summary>
-        private static readonly string sPath = "Plugins\\SanAndreasTrashMaster\\";
+        private static readonly string sPath = "Plugins/SanAndreasTrashMaster/";
         public static List<T> LoadListFromXML<T>(string fileName)
         {
             var returnList = new List<T>();

@@ -91,8 +91,8 @@ namespace San_Andreas_TrashMaster.Bases
         public float Price;
 
         /// <summary>
-        /// The setter replaces the shared instance. CheckOwnedBases reads the backing field, so it
-        /// checks the replacement.
+        /// The setter replaces the shared instance. LoadBases reads the property, so the next load
+        /// lists and checks the replacement.
         /// </summary>
         public static Base DefaultBase
         {
@@ -124,10 +124,8 @@ namespace San_Andreas_TrashMaster.Bases
         /// </summary>
         public static void CheckOwnedBases()
         {
-            _defaultBase.IsOwned = SaveFunct.SaveInstance.OwnedBases.Contains(_defaultBase.Name);
-            _defaultBase2.IsOwned = SaveFunct.SaveInstance.OwnedBases.Contains(_defaultBase2.Name);
-            _defaultBase3.IsOwned = SaveFunct.SaveInstance.OwnedBases.Contains(_defaultBase3.Name);
-            _defaultBase4.IsOwned = SaveFunct.SaveInstance.OwnedBases.Contains(_defaultBase4.Name);
+            foreach (Base b in Globals.Bases)
+                b.IsOwned = SaveFunct.SaveInstance.OwnedBases.Contains(b.Name);
         }
 
         /// <summary>

@@ -3,7 +3,6 @@ using Rage.Native;
 using San_Andreas_TrashMaster.Bases;
 using San_Andreas_TrashMaster.Enums;
 using San_Andreas_TrashMaster.Util;
-using San_Andreas_TrashMaster.Util.XML;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -408,7 +407,7 @@ namespace San_Andreas_TrashMaster.Routes
         /// <summary>
         /// Writes a sample route through XMLParser under the given path.
         /// </summary>
-        public static void CreateDefaultFile(string fileName = @"Routes\Default")
+        public static void CreateDefaultFile(string fileName = "Routes/Default")
         {
             // Code that generates a file with the name: fileName
             RouteBase config = new RouteBase
