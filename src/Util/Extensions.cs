@@ -45,9 +45,7 @@ namespace San_Andreas_TrashMaster.Util
         /// </summary>
         public static float GetHeadingTowardsEntity(this Ped ped, Entity entity)
         {
-            Vector3 direction = entity.Position - ped.Position;
-            float heading = (float)(Math.Atan2(-direction.X, direction.Y) * 180.0 / Math.PI);
-            return heading < 0f ? heading + 360f : heading;
+            return MathHelper.ConvertDirectionToHeading(entity.Position - ped.Position);
         }
     }
 

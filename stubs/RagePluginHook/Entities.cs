@@ -256,7 +256,7 @@ namespace Rage
             Vector3 way = target - Position;
             float distance = way.Length();
             if (distance <= within) return true;
-            Heading = MathHelper.HeadingOf(way);
+            Heading = MathHelper.ConvertDirectionToHeading(way);
             float step = Math.Min(speed * seconds, distance - within);
             Position = Position + Vector3.Normalize(way) * step;
             Speed = speed;
@@ -287,7 +287,7 @@ namespace Rage
             float distance = way.Length();
             if (distance > stopRange)
             {
-                Heading = MathHelper.HeadingOf(way);
+                Heading = MathHelper.ConvertDirectionToHeading(way);
                 Position = Position + Vector3.Normalize(way) * Math.Min(speed * seconds, distance);
                 Speed = speed;
             }

@@ -64,7 +64,7 @@ namespace Rage
                 {
                     Run(line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
                 }
-                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is KeyNotFoundException)
+                catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException || e is InvalidOperationException)
                 {
                     Print("[host] cannot run \"" + line.Trim() + "\": " + e.Message);
                 }
@@ -105,7 +105,7 @@ namespace Rage
                 case "drive":
                     Vehicle vehicle = player.CurrentVehicle ?? throw new ArgumentException("the player sits in no vehicle");
                     Vector3 target = Vector(words, 1);
-                    vehicle.Heading = MathHelper.HeadingOf(target - vehicle.Position);
+                    vehicle.Heading = MathHelper.ConvertDirectionToHeading(target - vehicle.Position);
                     vehicle.Position = target;
                     vehicle.Speed = 0f;
                     break;

@@ -94,7 +94,7 @@ namespace Rage
         /// <summary>
         /// The game's heading of a direction: 0 faces north (+Y) and 90 faces west (-X).
         /// </summary>
-        internal static float HeadingOf(Vector3 direction)
+        public static float ConvertDirectionToHeading(Vector3 direction)
         {
             double heading = Math.Atan2(-direction.X, direction.Y) * 180.0 / Math.PI;
             return (float)(heading < 0 ? heading + 360.0 : heading);

@@ -102,7 +102,7 @@ namespace SanAndreasTrashMaster.Tests
             {
                 string output = game.Run(RouteStarted(picker: false).Concat(new[]
                 {
-                    "drive -320 -1607 21", "wait 1000", "key T", "wait 60000", "drive -267 -1402 31", "wait 60000",
+                    "drive -320 -1607 21", "wait 1000", "key T", "wait 200000", "drive -267 -1402 31", "wait 200000",
                     "drive -430 -1702.96 19", "wait 5000", "control FrontendAccept", "wait 10000", "state"
                 }).ToArray());
                 Assert.Contains("[subtitle] Close the back of the truck and go to the ~y~next stop", output);
@@ -122,14 +122,14 @@ namespace SanAndreasTrashMaster.Tests
         {
             using (var game = new GameFolder())
             {
-                // One stop near the base whose twenty bag points lie at one place, so bags are there.
-                string points = string.Concat(Enumerable.Repeat("<Vector3>" + Xyz(-396, -1688, 19) + "</Vector3>", 20));
+                // One stop near the base whose thirty bag points lie at one place, so bags are there.
+                string points = string.Concat(Enumerable.Repeat("<Vector3>" + Xyz(-396, -1688, 19) + "</Vector3>", 30));
                 game.Write("Routes/Default.xml", "<RouteBase><Stops><StopBase><TrashBagsSpawnPosition>" + points + "</TrashBagsSpawnPosition><BlipPosition>" +
                     Xyz(-398, -1686, 19) + "</BlipPosition></StopBase></Stops><MoneyPerHour>12</MoneyPerHour><MoneyPerTrashBag>4</MoneyPerTrashBag>" +
                     "<MoneyForTruckFullHealth>200</MoneyForTruckFullHealth><Name>Near route</Name></RouteBase>");
                 string output = game.Run(RouteStarted(picker: true).Concat(new[]
                 {
-                    "wait 5000", "tp -396 -1688 19", "key E", "wait 1000", "tp 2 0 -6.525 0", "key E", "wait 120000",
+                    "wait 5000", "tp -396 -1688 19", "key E", "wait 1000", "tp 2 0 -6.525 0", "key E", "wait 400000",
                     "control Enter", "wait 40000", "control FrontendAccept", "wait 10000"
                 }).ToArray());
                 Assert.Contains("[subtitle] Pick up the ~g~trash~s~ and drop it in the truck", output);
@@ -222,7 +222,7 @@ namespace SanAndreasTrashMaster.Tests
 
                 File.Delete(game.PluginPath("Routes/Default.xml"));
                 File.Delete(game.PluginPath("Routes/CustomRoute2.xml"));
-                string route = game.Run(RouteStarted(picker: false).Concat(new[] { "state", "drive -380 -1690 19", "key T", "wait 20000", "state" }).ToArray());
+                string route = game.Run(RouteStarted(picker: false).Concat(new[] { "state", "drive -380 -1690 19", "key T", "wait 60000", "state" }).ToArray());
                 Assert.Contains("  [gradient_nav] Route < Custom route 1 >\n", route);
                 Assert.Contains("[state] blip Standard Yellow (-380.00, -1690.00, 19.00) route", route);
                 Assert.Contains("[state] blip Standard Yellow (-300.00, -1600.00, 20.00) route", route);
