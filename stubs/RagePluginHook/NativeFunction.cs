@@ -37,31 +37,28 @@ namespace Rage.Native
         {
             ["IS_USING_KEYBOARD_AND_MOUSE"] = a => Game.LastInputWasKeyboard,
             ["GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING"] = a => ((GameControl)I(a[1])).ToString(),
-            ["DISABLE_CONTROL_ACTION"] = a => Game.DisabledControls.Add((GameControl)I(a[1])),
-            ["ENABLE_CONTROL_ACTION"] = a => Game.DisabledControls.Remove((GameControl)I(a[1])),
+            ["DISABLE_CONTROL_ACTION"] = Set(a => Game.DisabledControls.Add((GameControl)I(a[1]))),
+            ["ENABLE_CONTROL_ACTION"] = Set(a => Game.DisabledControls.Remove((GameControl)I(a[1]))),
             ["IS_DISABLED_CONTROL_PRESSED"] = a => Game.Controls.Contains((GameControl)I(a[1])),
-            ["TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE"] = a =>
+            ["TASK_VEHICLE_DRIVE_TO_COORD_LONGRANGE"] = Set(a =>
             {
                 var vehicle = (Vehicle)a[1];
                 Vector3 target = V(a, 2);
                 float speed = F(a[5]), stopRange = F(a[7]);
                 ((Ped)a[0]).Tasks.Give(seconds => vehicle.DriveTo(target, speed, stopRange, seconds));
-                return null;
-            },
-            ["SET_VEHICLE_DOOR_OPEN"] = a => ((Vehicle)a[0]).OpenDoors.Add(I(a[1])),
-            ["SET_VEHICLE_DOOR_SHUT"] = a => ((Vehicle)a[0]).OpenDoors.Remove(I(a[1])),
-            ["SET_VEHICLE_COLOURS"] = a =>
+            }),
+            ["SET_VEHICLE_DOOR_OPEN"] = Set(a => ((Vehicle)a[0]).OpenDoors.Add(I(a[1]))),
+            ["SET_VEHICLE_DOOR_SHUT"] = Set(a => ((Vehicle)a[0]).OpenDoors.Remove(I(a[1]))),
+            ["SET_VEHICLE_COLOURS"] = Set(a =>
             {
                 ((Vehicle)a[0]).PrimaryColor = I(a[1]);
                 ((Vehicle)a[0]).SecondaryColor = I(a[2]);
-                return null;
-            },
-            ["GET_VEHICLE_COLOURS"] = a =>
+            }),
+            ["GET_VEHICLE_COLOURS"] = Set(a =>
             {
                 a[1] = ((Vehicle)a[0]).PrimaryColor;
                 a[2] = ((Vehicle)a[0]).SecondaryColor;
-                return null;
-            },
+            }),
             // No roads: the closest node is the point itself and it heads north (0).
             ["GET_CLOSEST_VEHICLE_NODE_WITH_HEADING"] = a =>
             {
@@ -74,25 +71,20 @@ namespace Rage.Native
                 Cams[Cams.Count + 1] = new ScriptCam { Position = V(a, 1), Rotation = V(a, 4), Fov = F(a[7]), Active = B(a[8]) };
                 return Cams.Count;
             },
-            ["SET_CAM_ACTIVE"] = a => Cams[I(a[0])].Active = B(a[1]),
-            ["POINT_CAM_AT_ENTITY"] = a => Cams[I(a[0])].Target = (Entity)a[1],
+            ["SET_CAM_ACTIVE"] = Set(a => Cams[I(a[0])].Active = B(a[1])),
+            ["POINT_CAM_AT_ENTITY"] = Set(a => Cams[I(a[0])].Target = (Entity)a[1]),
             ["GET_CAM_COORD"] = a => Cams[I(a[0])].Position,
-            ["SET_CAM_COORD"] = a => Cams[I(a[0])].Position = V(a, 1),
-            ["DESTROY_CAM"] = a => Cams[I(a[0])].Destroyed = true,
+            ["SET_CAM_COORD"] = Set(a => Cams[I(a[0])].Position = V(a, 1)),
+            ["DESTROY_CAM"] = Set(a => Cams[I(a[0])].Destroyed = true),
             // Text: the game draws what the components spell, in the colour set before.
-            ["SET_TEXT_COLOUR"] = a => ScreenText.Alpha = I(a[3]),
-            ["BEGIN_TEXT_COMMAND_DISPLAY_TEXT"] = a => ScreenText.Caption = "",
-            ["ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME"] = a => ScreenText.Caption += (string)a[0],
-            ["END_TEXT_COMMAND_DISPLAY_TEXT"] = a =>
+            ["SET_TEXT_COLOUR"] = Set(a => ScreenText.Alpha = I(a[3])),
+            ["BEGIN_TEXT_COMMAND_DISPLAY_TEXT"] = Set(a => ScreenText.Caption = ""),
+            ["ADD_TEXT_COMPONENT_SUBSTRING_PLAYER_NAME"] = Set(a => ScreenText.Caption += (string)a[0]),
+            ["END_TEXT_COMMAND_DISPLAY_TEXT"] = Set(a =>
             {
                 if (ScreenText.Alpha > 0 && !string.IsNullOrWhiteSpace(ScreenText.Caption)) Host.Draw(F(a[1]), ScreenText.Caption);
-                return null;
-            },
-            ["DRAW_SPRITE"] = a =>
-            {
-                Host.Draw(F(a[3]) - F(a[5]) / 2f, "[" + a[1] + "]");
-                return null;
-            },
+            }),
+            ["DRAW_SPRITE"] = Set(a => Host.Draw(F(a[3]) - F(a[5]) / 2f, "[" + a[1] + "]")),
             ["REQUEST_SCALEFORM_MOVIE"] = a =>
             {
                 if (!Movies.TryGetValue((string)a[0], out Movie movie))
@@ -102,26 +94,25 @@ namespace Rage.Native
                 }
                 return MoviesByHandle.IndexOf(movie) + 1;
             },
-            ["BEGIN_SCALEFORM_MOVIE_METHOD"] = a => Movie.Current = MoviesByHandle[I(a[0]) - 1],
-            ["SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING"] = a =>
+            ["BEGIN_SCALEFORM_MOVIE_METHOD"] = Set(a => Movie.Current = MoviesByHandle[I(a[0]) - 1]),
+            ["SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING"] = Set(a =>
             {
                 if (!string.IsNullOrEmpty((string)a[0])) Movie.Current.Strings.Add((string)a[0]);
-                return null;
-            },
-            ["DRAW_SCALEFORM_MOVIE_FULLSCREEN"] = a => MoviesByHandle[I(a[0]) - 1].Draw(1f),
-            ["DRAW_SCALEFORM_MOVIE"] = a => MoviesByHandle[I(a[0]) - 1].Draw(F(a[2]) - F(a[4]) / 2f)
+            }),
+            ["DRAW_SCALEFORM_MOVIE_FULLSCREEN"] = Set(a => MoviesByHandle[I(a[0]) - 1].Draw(1f)),
+            ["DRAW_SCALEFORM_MOVIE"] = Set(a => MoviesByHandle[I(a[0]) - 1].Draw(F(a[2]) - F(a[4]) / 2f))
         };
 
         static NativeFunction()
         {
             foreach (string name in KeptNatives)
-                Table[name] = a => Kept[name] = a;
+                Table[name] = Set(a => Kept[name] = a);
         }
 
         public static T CallByName<T>(string name, params object[] arguments)
         {
             object result = Call(name, arguments);
-            if (result == null || typeof(T) == typeof(uint) && !(result is uint)) return default(T);
+            if (result == null) return default(T);
             return result is T value ? value : (T)Convert.ChangeType(result, typeof(T), CultureInfo.InvariantCulture);
         }
 
@@ -142,6 +133,18 @@ namespace Rage.Native
             if (!Table.TryGetValue(name, out Func<object[], object> native))
                 throw new NotSupportedException("Native " + name + " is not in the stand-in's table");
             return native(arguments);
+        }
+
+        /// <summary>
+        /// A native that only does something and answers nothing.
+        /// </summary>
+        private static Func<object[], object> Set(Action<object[]> native)
+        {
+            return a =>
+            {
+                native(a);
+                return null;
+            };
         }
 
         private static float F(object value)
@@ -198,11 +201,10 @@ namespace Rage.Native
             internal string Name;
             internal readonly List<string> Strings = new List<string>();
 
-            internal object Draw(float top)
+            internal void Draw(float top)
             {
                 if (Strings.Count > 0) Host.Draw(top, "{" + Name + ": " + string.Join(" ", Strings) + "}");
                 Strings.Clear();
-                return null;
             }
         }
     }
