@@ -31,8 +31,10 @@ namespace Rage.Native
         internal static readonly Dictionary<string, object[]> Kept = new Dictionary<string, object[]>();
 
         private static readonly Dictionary<int, ScriptCam> Cams = new Dictionary<int, ScriptCam>();
-        private static readonly Dictionary<string, Movie> Movies = new Dictionary<string, Movie>();
-        private static readonly List<Movie> MoviesByHandle = new List<Movie>();
+        /// <summary>
+        /// A movie's handle is its place in this list, counted from 1.
+        /// </summary>
+        private static readonly List<Movie> Movies = new List<Movie>();
         private static readonly Dictionary<string, Func<object[], object>> Table = new Dictionary<string, Func<object[], object>>
         {
             ["IS_USING_KEYBOARD_AND_MOUSE"] = a => Game.LastInputWasKeyboard,
@@ -87,20 +89,16 @@ namespace Rage.Native
             ["DRAW_SPRITE"] = Set(a => Host.Draw(F(a[3]) - F(a[5]) / 2f, "[" + a[1] + "]")),
             ["REQUEST_SCALEFORM_MOVIE"] = a =>
             {
-                if (!Movies.TryGetValue((string)a[0], out Movie movie))
-                {
-                    Movies[(string)a[0]] = movie = new Movie { Name = (string)a[0] };
-                    MoviesByHandle.Add(movie);
-                }
-                return MoviesByHandle.IndexOf(movie) + 1;
+                if (!Movies.Exists(m => m.Name == (string)a[0])) Movies.Add(new Movie { Name = (string)a[0] });
+                return Movies.FindIndex(m => m.Name == (string)a[0]) + 1;
             },
-            ["BEGIN_SCALEFORM_MOVIE_METHOD"] = Set(a => Movie.Current = MoviesByHandle[I(a[0]) - 1]),
+            ["BEGIN_SCALEFORM_MOVIE_METHOD"] = Set(a => Movie.Current = Movies[I(a[0]) - 1]),
             ["SCALEFORM_MOVIE_METHOD_ADD_PARAM_TEXTURE_NAME_STRING"] = Set(a =>
             {
                 if (!string.IsNullOrEmpty((string)a[0])) Movie.Current.Strings.Add((string)a[0]);
             }),
-            ["DRAW_SCALEFORM_MOVIE_FULLSCREEN"] = Set(a => MoviesByHandle[I(a[0]) - 1].Draw(1f)),
-            ["DRAW_SCALEFORM_MOVIE"] = Set(a => MoviesByHandle[I(a[0]) - 1].Draw(F(a[2]) - F(a[4]) / 2f))
+            ["DRAW_SCALEFORM_MOVIE_FULLSCREEN"] = Set(a => Movies[I(a[0]) - 1].Draw(1f)),
+            ["DRAW_SCALEFORM_MOVIE"] = Set(a => Movies[I(a[0]) - 1].Draw(F(a[2]) - F(a[4]) / 2f))
         };
 
         static NativeFunction()
