@@ -83,7 +83,7 @@ namespace San_Andreas_TrashMaster
 
                 if (File.Exists(path)) {
                     // XMLParser takes a path relative to the plugin folder and without extension,
-                    // so "Settings\Settings" maps to the full path above.
+                    // so "Settings/Settings" maps to the full path above.
                     Settings = XMLParser.LoadFromXML<Settings>("Settings/" + Path.GetFileNameWithoutExtension(path));
                 } else {
                     Game.DisplayNotification("~g~San Andreas TrashMaster: Settings file doesn't exists, creating new default settings file");

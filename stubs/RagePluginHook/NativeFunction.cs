@@ -1,6 +1,7 @@
 // Stand-in for the game's natives behind RAGE Plugin Hook's NativeFunction (not the real SDK):
-// one table of the names and hashes that are called. Natives that only set something keep their
-// last arguments; the rest do their work on the stand-in's world, cameras, controls and screen.
+// one table of the names and hashes that are called. Natives that only draw or set what the
+// stand-in has no use for do nothing; the rest do their work on the stand-in's world, cameras,
+// controls and screen.
 // A name or hash that is not in the table throws, so nothing passes unseen.
 using System;
 using System.Collections.Generic;
@@ -17,18 +18,13 @@ namespace Rage.Native
             [0x0499D7B09FC9B407] = "GET_CONTROL_INSTRUCTIONAL_BUTTONS_STRING"
         };
 
-        private static readonly string[] KeptNatives =
+        private static readonly string[] IdleNatives =
         {
             "DISPLAY_HUD", "DISPLAY_RADAR", "SET_DRIVER_ABILITY", "SET_ACTIVATE_OBJECT_PHYSICS_AS_SOON_AS_IT_IS_UNFROZEN",
             "RENDER_SCRIPT_CAMS", "DRAW_MARKER", "PLAY_SOUND_FRONTEND", "DRAW_RECT", "SET_TEXT_FONT", "SET_TEXT_SCALE",
             "SET_TEXT_JUSTIFICATION", "SET_TEXT_WRAP", "SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT",
             "SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT", "SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL", "END_SCALEFORM_MOVIE_METHOD"
         };
-
-        /// <summary>
-        /// The last arguments of each native that only sets something.
-        /// </summary>
-        internal static readonly Dictionary<string, object[]> Kept = new Dictionary<string, object[]>();
 
         private static readonly Dictionary<int, ScriptCam> Cams = new Dictionary<int, ScriptCam>();
         /// <summary>
@@ -103,8 +99,8 @@ namespace Rage.Native
 
         static NativeFunction()
         {
-            foreach (string name in KeptNatives)
-                Table[name] = Set(a => Kept[name] = a);
+            foreach (string name in IdleNatives)
+                Table[name] = a => null;
         }
 
         public static T CallByName<T>(string name, params object[] arguments)

@@ -6,7 +6,7 @@ using static SanAndreasTrashMaster.Tests.GameFolder;
 namespace SanAndreasTrashMaster.Tests
 {
     /// <summary>
-    /// One test for each job of shared/JOBS.md, run as a player runs it: the plugin loaded by the
+    /// One test for each job the plugin offers, run as a player runs it: the plugin loaded by the
     /// host stand-in and driven by typed commands.
     /// </summary>
     public class JobTests
