@@ -297,13 +297,13 @@ namespace Rage
         }
     }
 
+    /// <summary>
+    /// The stand-in's vehicles take no mods, so the kit changes nothing.
+    /// </summary>
     public sealed class VehicleModifications
     {
-        internal bool HasModKit;
-
         public void InstallModKit()
         {
-            HasModKit = true;
         }
     }
 
@@ -396,11 +396,12 @@ namespace Rage
 
         public Vector3 Position { get; set; }
         public float FOV { get; set; }
-        internal float Yaw { get; private set; }
 
+        /// <summary>
+        /// The stand-in renders no view, so the camera's turn changes nothing.
+        /// </summary>
         public void SetRotationYaw(float yaw)
         {
-            Yaw = yaw;
         }
 
         public void Delete()
@@ -438,7 +439,6 @@ namespace Rage
     {
         internal static readonly List<Entity> Entities = new List<Entity>();
         internal static readonly List<Blip> Blips = new List<Blip>();
-        private static readonly Dictionary<uint, Tuple<Vector3, float, float>> SpeedZones = new Dictionary<uint, Tuple<Vector3, float, float>>();
         private static uint _nextSpeedZone = 1;
 
         public static Object[] GetAllObjects()
@@ -454,15 +454,16 @@ namespace Rage
             return position;
         }
 
+        /// <summary>
+        /// The stand-in has no traffic to slow, so a speed zone is only a new handle.
+        /// </summary>
         public static uint AddSpeedZone(Vector3 position, float radius, float speed)
         {
-            SpeedZones[_nextSpeedZone] = Tuple.Create(position, radius, speed);
             return _nextSpeedZone++;
         }
 
         public static void RemoveSpeedZone(uint handle)
         {
-            SpeedZones.Remove(handle);
         }
 
         /// <summary>

@@ -37,7 +37,6 @@ namespace Rage
 
         private static readonly Shown Help = new Shown("help");
         private static readonly Shown Subtitle = new Shown("subtitle");
-        private static readonly Dictionary<string, Relationship> Relationships = new Dictionary<string, Relationship>();
 
         public static Player LocalPlayer { get; } = new Player();
         public static bool DisableAutomaticRespawn { get; set; }
@@ -146,9 +145,11 @@ namespace Rage
             Host.Unload();
         }
 
+        /// <summary>
+        /// The stand-in's peds never fight, so a relationship changes nothing.
+        /// </summary>
         public static void SetRelationshipBetweenRelationshipGroups(RelationshipGroup from, RelationshipGroup to, Relationship relationship)
         {
-            Relationships[from.Name + ">" + to.Name] = relationship;
         }
 
         internal static void RaiseFrameRender()

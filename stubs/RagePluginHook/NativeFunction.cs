@@ -21,12 +21,16 @@ namespace Rage.Native
         private static readonly string[] IdleNatives =
         {
             "DISPLAY_HUD", "DISPLAY_RADAR", "SET_DRIVER_ABILITY", "SET_ACTIVATE_OBJECT_PHYSICS_AS_SOON_AS_IT_IS_UNFROZEN",
-            "RENDER_SCRIPT_CAMS", "DRAW_MARKER", "PLAY_SOUND_FRONTEND", "DRAW_RECT", "SET_TEXT_FONT", "SET_TEXT_SCALE",
+            "RENDER_SCRIPT_CAMS", "SET_CAM_ACTIVE", "POINT_CAM_AT_ENTITY", "DESTROY_CAM", "DRAW_MARKER", "PLAY_SOUND_FRONTEND",
+            "DRAW_RECT", "SET_TEXT_FONT", "SET_TEXT_SCALE",
             "SET_TEXT_JUSTIFICATION", "SET_TEXT_WRAP", "SCALEFORM_MOVIE_METHOD_ADD_PARAM_INT",
             "SCALEFORM_MOVIE_METHOD_ADD_PARAM_FLOAT", "SCALEFORM_MOVIE_METHOD_ADD_PARAM_BOOL", "END_SCALEFORM_MOVIE_METHOD"
         };
 
-        private static readonly Dictionary<int, ScriptCam> Cams = new Dictionary<int, ScriptCam>();
+        /// <summary>
+        /// A camera's handle is its place in this list of camera positions, counted from 1.
+        /// </summary>
+        private static readonly List<Vector3> CamPositions = new List<Vector3>();
         /// <summary>
         /// A movie's handle is its place in this list, counted from 1.
         /// </summary>
@@ -66,14 +70,11 @@ namespace Rage.Native
             },
             ["CREATE_CAM_WITH_PARAMS"] = a =>
             {
-                Cams[Cams.Count + 1] = new ScriptCam { Position = V(a, 1), Rotation = V(a, 4), Fov = F(a[7]), Active = B(a[8]) };
-                return Cams.Count;
+                CamPositions.Add(V(a, 1));
+                return CamPositions.Count;
             },
-            ["SET_CAM_ACTIVE"] = Set(a => Cams[I(a[0])].Active = B(a[1])),
-            ["POINT_CAM_AT_ENTITY"] = Set(a => Cams[I(a[0])].Target = (Entity)a[1]),
-            ["GET_CAM_COORD"] = a => Cams[I(a[0])].Position,
-            ["SET_CAM_COORD"] = Set(a => Cams[I(a[0])].Position = V(a, 1)),
-            ["DESTROY_CAM"] = Set(a => Cams[I(a[0])].Destroyed = true),
+            ["GET_CAM_COORD"] = a => CamPositions[I(a[0]) - 1],
+            ["SET_CAM_COORD"] = Set(a => CamPositions[I(a[0]) - 1] = V(a, 1)),
             // Text: the game draws what the components spell, in the colour set before.
             ["SET_TEXT_COLOUR"] = Set(a => ScreenText.Alpha = I(a[3])),
             ["BEGIN_TEXT_COMMAND_DISPLAY_TEXT"] = Set(a => ScreenText.Caption = ""),
@@ -151,11 +152,6 @@ namespace Rage.Native
             return Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
 
-        private static bool B(object value)
-        {
-            return Convert.ToBoolean(value, CultureInfo.InvariantCulture);
-        }
-
         private static Vector3 V(object[] arguments, int first)
         {
             return new Vector3(F(arguments[first]), F(arguments[first + 1]), F(arguments[first + 2]));
@@ -168,16 +164,6 @@ namespace Rage.Native
                 result = Call(binder.Name, args);
                 return true;
             }
-        }
-
-        private sealed class ScriptCam
-        {
-            internal Vector3 Position;
-            internal Vector3 Rotation;
-            internal float Fov;
-            internal bool Active;
-            internal Entity Target;
-            internal bool Destroyed;
         }
 
         private static class ScreenText
