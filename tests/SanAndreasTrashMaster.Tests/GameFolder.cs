@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -18,11 +19,11 @@ namespace SanAndreasTrashMaster.Tests
         /// On duty, the route intro, then the Select Route menu chooses the job: Driver, or Picker
         /// one step to the right.
         /// </summary>
-        public static string[] RouteStarted(bool picker) => new[]
+        public static string[] RouteStarted(bool picker) => OnDuty.Concat(new[]
         {
-            "console TrashMasterGoOnDuty", "wait 25000", "console TrashMasterStartRoute", "wait 25000", "control FrontendDown",
+            "console TrashMasterStartRoute", "wait 25000", "control FrontendDown",
             picker ? "control FrontendRight" : "wait 20", "control FrontendDown", "control FrontendAccept", "wait 5000", "control Enter", "wait 5000"
-        };
+        }).ToArray();
 
         private static readonly string Built = AppDomain.CurrentDomain.BaseDirectory;
         private readonly string _root = Path.Combine(Path.GetTempPath(), "trashmaster-" + Guid.NewGuid().ToString("N"));
