@@ -70,8 +70,8 @@ namespace San_Andreas_TrashMaster
         #region Loaders
 
         /// <summary>
-        /// Reads Settings.xml, or writes defaults when it is absent; any failure is only notified
-        /// and logged, so Settings can remain null afterwards.
+        /// Reads Settings.xml, or writes defaults when it is absent; any failure is notified and
+        /// logged, and the plugin unloads rather than run without Settings.
         /// </summary>
         public static void LoadSettings()
         {
@@ -96,6 +96,7 @@ namespace San_Andreas_TrashMaster
             catch (Exception e) {
                 Game.DisplayNotification("~r~San Andreas TrashMaster: Error Loading Settings");
                 Logger.LogTrivial($"{e.Message}:  {e.StackTrace}");
+                Game.UnloadActivePlugin();
             }
         }
 

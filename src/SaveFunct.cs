@@ -15,7 +15,7 @@ namespace San_Andreas_TrashMaster
     /// </summary>
     public class Save
     {
-        public TimePlayed TimePlayed = null;
+        public TimePlayed TimePlayed = new TimePlayed();
         public float Money = 0;
         public int PlayedTimesAsDriver = 0;
         public int PlayedTimesAsPicker = 0;
@@ -57,8 +57,7 @@ namespace San_Andreas_TrashMaster
                     Globals.TimesAsPicker = _save.PlayedTimesAsPicker;
                     Globals.TruckSettings = _save.TruckSettings; 
 
-                    // A loaded save with no TimePlayed element throws here. The catch below then
-                    // leaves the globals only partly set.
+                    // A loaded save with no TimePlayed element keeps the zero time it starts with.
                     _timeSpan = new TimeSpan(_save.TimePlayed.Days, _save.TimePlayed.Hours, _save.TimePlayed.Minutes, _save.TimePlayed.Seconds, 0);
                 }
                 else
@@ -93,6 +92,8 @@ namespace San_Andreas_TrashMaster
             {
                 Game.DisplayNotification("~r~San Andreas TrashMaster: Error loading save");
                 Logger.LogTrivial(ex.Message + ":  " + ex.StackTrace);
+                // Without a save nothing can run, and the unreadable file is left as it is.
+                Game.UnloadActivePlugin();
             }
         }
 

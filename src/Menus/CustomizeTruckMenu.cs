@@ -105,7 +105,7 @@ namespace San_Andreas_TrashMaster.Menus
 
         private void SpeedUpgradeMenu_OnItemSelect(UIMenu sender, UIMenuItem selectedItem, int index)
         {
-            if (sender == SpeedUpgradeMenu)
+            if (sender == SpeedUpgradeMenu && selectedItem != _speedUpgradeItemWithBadge)
             {
                 GameFiber.StartNew(
                 delegate
@@ -163,7 +163,7 @@ namespace San_Andreas_TrashMaster.Menus
 
         private void ColorMenu_OnItemSelect(UIMenu sender, UIMenuItem selectedItem, int index)
         {
-            if (sender == ColorMenu)
+            if (sender == ColorMenu && selectedItem != _colorItemWithBadge)
             {
                 GameFiber.StartNew(
                   delegate

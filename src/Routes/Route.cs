@@ -102,9 +102,9 @@ namespace San_Andreas_TrashMaster.Routes
                     if (Vector3.Distance(Game.LocalPlayer.Character.Position, stop.BlipPosition) < 18f && Globals.TruckUsed.Speed <= 0.825f)
                     {
                         IsAtStop = true;
-                        // The speed zone is only removed on a path that is never reached, because
-                        // both job branches break out of the loop first.
-                        uint speedZ = World.AddSpeedZone(Globals.TruckUsed.ForwardVector * -8.5f, 7f, 7.5f);
+                        // Slows traffic just behind the truck while the stop lasts; each job branch
+                        // removes the zone before it breaks out of the loop.
+                        uint speedZ = World.AddSpeedZone(Globals.TruckUsed.Position + Globals.TruckUsed.ForwardVector * -8.5f, 7f, 7.5f);
 
                         if (stop.Blip.Exists())
                             stop.Blip.Delete();
@@ -170,6 +170,7 @@ namespace San_Andreas_TrashMaster.Routes
                             else
                                 Game.DisplaySubtitle("Close the back of the truck and go back to the ~y~base", 2500);
 
+                            World.RemoveSpeedZone(speedZ);
                             break;
                         }
                         else if (job == EJobType.Picker)
@@ -220,6 +221,7 @@ namespace San_Andreas_TrashMaster.Routes
 
                             NativeFunction.CallByName<uint>("SET_VEHICLE_DOOR_SHUT", Globals.TruckUsed, TruckBackDoorIndex, false);
                             Globals.TruckUsed.IndicatorLightsStatus = VehicleIndicatorLightsStatus.Off;
+                            World.RemoveSpeedZone(speedZ);
                             break;
                         }
 
@@ -267,9 +269,8 @@ namespace San_Andreas_TrashMaster.Routes
 
             Timer.Stop();
             IsActive = false;
-            // The value comes from elapsed minutes times MoneyPerHour, so the config rate is
-            // applied per minute: 10 minutes at 12 gives 120.
-            float trashValue = (float)Math.Round((Timer.Elapsed.TotalMinutes * MoneyPerHour), 2);
+            // The value comes from elapsed hours times MoneyPerHour: 10 minutes at 12 gives 2.
+            float trashValue = (float)Math.Round((Timer.Elapsed.TotalHours * MoneyPerHour), 2);
 
             _endMessage = new RouteEndedMessage(Name);
             _endMessage.AddItem("Job", job.ToString(), RouteEndedMessage.TickboxState.None);
@@ -315,7 +316,7 @@ namespace San_Andreas_TrashMaster.Routes
 
             CustomControls.StopControls();
 
-            _endMessage.AddItem("Total money gained", ((float)(Math.Round((Timer.Elapsed.TotalMinutes * MoneyPerHour), 2)) + "$") + " + " + truckValue + "$" + " = " + totalTrashValue + "$", RouteEndedMessage.TickboxState.None);
+            _endMessage.AddItem("Total money gained", ((float)(Math.Round((Timer.Elapsed.TotalHours * MoneyPerHour), 2)) + "$") + " + " + truckValue + "$" + " = " + totalTrashValue + "$", RouteEndedMessage.TickboxState.None);
             _endMessage.Visible = true;
             // Teardown and save only happen when the player presses continue on the summary.
             _endMessage.OnContinueHit += new EmptyArgs(() =>

@@ -108,6 +108,9 @@ namespace SanAndreasTrashMaster.Tests
                 Assert.Contains("[subtitle] Close the back of the truck and go to the ~y~next stop", output);
                 Assert.Contains("  route completed\n  Default route\n  Job Driver\n", output);
                 Assert.Contains("  Truck health/Money recieved 100% / 200$\n", output);
+                // The route pays MoneyPerHour, 12, for each hour spent on it.
+                float minutes = Number(output, @"Time spent/Money recieved ([0-9.]+)min"), pay = Number(output, @"min / ([0-9.]+)\$");
+                Assert.InRange(pay, minutes / 5 - 0.01f, minutes / 5 + 0.01f);
                 string after = output.Substring(output.LastIndexOf("[screen] clear"));
                 Assert.DoesNotMatch(@"\[state\] \d+ s_m_y_garbage", after);
                 Assert.Contains("trash2 (-430.00, -1702.96, 19.00) heading 218.0", after);

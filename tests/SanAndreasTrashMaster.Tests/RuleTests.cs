@@ -7,6 +7,7 @@ using Rage;
 using San_Andreas_TrashMaster;
 using San_Andreas_TrashMaster.Routes;
 using Xunit;
+using static SanAndreasTrashMaster.Tests.GameFolder;
 
 namespace SanAndreasTrashMaster.Tests
 {
@@ -71,16 +72,21 @@ namespace SanAndreasTrashMaster.Tests
         }
 
         [Fact]
-        public void SaveWithoutTimePlayedIsReportedAndThePluginStillLoads()
+        public void SaveWithoutTimePlayedLoadsWithNoTimePlayedAndAMalformedSaveUnloadsThePluginAndStaysAsItIs()
         {
             using (var game = new GameFolder())
             {
                 game.Write("Save/Save.xml", "<Save><Money>42</Money><OwnedBases><string>Recycling Salvage &amp; Strap</string></OwnedBases>" +
                     "<TruckSettings><Color>Worn_Dark_Blue</Color><SpeedUpgrade>Stock</SpeedUpgrade></TruckSettings></Save>");
-                string output = game.Run("state");
+                string output = game.Run(OnDuty.Concat(new[] { "key LControlKey", "wait 100" }).ToArray());
+                Assert.DoesNotContain("Error loading save", output);
+                Assert.Contains("[screen]\n  TRASHMASTER STATS\n  Money:  ~g~42$\n  Time played:  ~y~00:00:", output);
+
+                game.Write("Save/Save.xml", "<Save><Money>4x2</Money></Save>");
+                output = game.Run("console TrashMasterGoOnDuty");
                 Assert.Contains("[notification] ~r~San Andreas TrashMaster: Error loading save", output);
-                Assert.Contains("[log] San Andreas TrashMaster Loaded!", output);
-                Assert.Contains("[state] blip Garage White (-429.00, -1728.11, 19.78)", output);
+                Assert.Contains("[host] plugin unloaded", output);
+                Assert.Equal("<Save><Money>4x2</Money></Save>", game.Read("Save/Save.xml"));
             }
         }
 

@@ -59,8 +59,7 @@ namespace San_Andreas_TrashMaster.Entities.Peds
 
             if (trashBag.Exists() && !trashBag.IsAttached())
             {
-                // The bone index is read from the player character and used on this ped.
-                trashBag.AttachToEntity(this, Rage.Game.LocalPlayer.Character.GetBoneIndex(PedBoneId.RightPhHand),
+                trashBag.AttachToEntity(this, GetBoneIndex(PedBoneId.RightPhHand),
                     TrashBag.BagAttachOffset(trashBag.Model),
                     TrashBag.BagAttachRotation(trashBag.Model));
 
@@ -104,6 +103,10 @@ namespace San_Andreas_TrashMaster.Entities.Peds
                 GameFiber.Yield();
             }
 
+            // The flag is set as soon as the wait ends. Its check and its set are not atomic, but
+            // fibers only switch at yields, so no other helper runs in between.
+            Globals.IsSomeoneDroppingTrash = true;
+
             if (hadToWait)
             {
                 Tasks.FollowNavigationMeshToPosition(truck.Position + (truck.ForwardVector * (-6.1125f)), truck.Heading, 5f);
@@ -115,10 +118,6 @@ namespace San_Andreas_TrashMaster.Entities.Peds
 
                 Tasks.AchieveHeading(this.GetHeadingTowardsEntity(truck)).WaitForCompletion(1250);
             }
-
-            // The flag is set only after the wait. Its check and its set are not atomic, but
-            // fibers only switch at yields, so no other helper runs in between.
-            Globals.IsSomeoneDroppingTrash = true;
 
             // Stops the looped carry idle shortly after the throw starts.
             GameFiber.StartNew(() =>
