@@ -316,7 +316,7 @@ namespace San_Andreas_TrashMaster.Routes
 
             CustomControls.StopControls();
 
-            _endMessage.AddItem("Total money gained", ((float)(Math.Round((Timer.Elapsed.TotalHours * MoneyPerHour), 2)) + "$") + " + " + truckValue + "$" + " = " + totalTrashValue + "$", RouteEndedMessage.TickboxState.None);
+            _endMessage.AddItem("Total money gained", (trashValue + "$") + " + " + truckValue + "$" + " = " + totalTrashValue + "$", RouteEndedMessage.TickboxState.None);
             _endMessage.Visible = true;
             // Teardown and save only happen when the player presses continue on the summary.
             _endMessage.OnContinueHit += new EmptyArgs(() =>
