@@ -52,7 +52,7 @@ namespace San_Andreas_TrashMaster
             // Turns off the enter-vehicle control while the player stands at the menu.
             PluginCommon.DisEnableGameControl(false, GameControl.Enter);
 
-            ResText title = new ResText("San Andreas TrashMaster", new Point(1885, 745), 1.75f, Color.FromArgb(0, Color.White), Common.EFont.CharletComprimeColonge, ResText.Alignment.Right);
+            ResText title = new ResText("San Andreas TrashMaster", new Point(1885, 745), 1.75f, Color.FromArgb(0, Color.White), Common.EFont.ChaletComprimeCologne, ResText.Alignment.Right);
             ResText base_name = new ResText(b.Name, new Point(1770, 795), 1.75f, Color.FromArgb(0, 0, 119, 255), Common.EFont.HouseScript, ResText.Alignment.Right);
 
             _cinematicCam = Cam.Create(b.Truck.Position + b.Truck.ForwardVector * 20.5f + Vector3.WorldUp * 2.5f, new Vector3(b.Truck.Rotation.Pitch,

@@ -15,7 +15,6 @@ namespace RAGENativeUI
             ChaletLondon = 0,
             HouseScript = 1,
             ChaletComprimeCologne = 4,
-            CharletComprimeColonge = 4,
             Pricedown = 7
         }
 
