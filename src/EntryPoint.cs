@@ -176,12 +176,12 @@ namespace San_Andreas_TrashMaster
                             {
                                 Game.DisplayNotification("~r~Teleporting truck to closest valid position...");
                                 var position = World.GetNextPositionOnStreet(Globals.TruckUsed.Position);
-                                var closesHeading = position.GetClosestVehicleNodeHeading();
+                                var closestHeading = position.GetClosestVehicleNodeHeading();
                                 // Places the truck one unit above the street position so it does
                                 // not spawn in the road, then turns it to face the nearest vehicle
                                 // node's heading.
                                 Globals.TruckUsed.Position = position + Vector3.WorldUp;
-                                Globals.TruckUsed.Heading = closesHeading;
+                                Globals.TruckUsed.Heading = closestHeading;
                             }
                         }
                     }

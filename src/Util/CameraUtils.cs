@@ -95,21 +95,21 @@ namespace San_Andreas_TrashMaster.Util
 				var rotation = Rotation;
 				// This converts degrees to radians; the constant is 180 divided by pi. X is pitch
 				// and Z is heading.
-				double d1 = rotation.X / 57.29577951308232;
-				double d2 = rotation.Z / 57.29577951308232;
+				double pitch = rotation.X / 57.29577951308232;
+				double heading = rotation.Z / 57.29577951308232;
 				// The horizontal part is scaled by the cosine of the pitch. For example, a pitch
 				// of 90 gives a straight-up vector of (0, 0, 1).
-				double num3 = Math.Abs(Math.Cos(d1));
-				return new Vector3((float)(-Math.Sin(d2) * num3), (float)(Math.Cos(d2) * num3), (float)Math.Sin(d1));
+				double horizontalLength = Math.Abs(Math.Cos(pitch));
+				return new Vector3((float)(-Math.Sin(heading) * horizontalLength), (float)(Math.Cos(heading) * horizontalLength), (float)Math.Sin(pitch));
 			}
 			set
 			{
 				// The input is normalized first, so the vector's length has no effect on the
 				// angles. Roll is always set to 0.
 				value.Normalize();
-				var vector3 = Vector3.Normalize(new Vector3(value.Z, new Vector3(value.X, value.Y, 0.0f).Length(), 0.0f));
+				var pitchDirection = Vector3.Normalize(new Vector3(value.Z, new Vector3(value.X, value.Y, 0.0f).Length(), 0.0f));
 				Rotation =
-					new Vector3((float)(Math.Atan2(vector3.X, vector3.Y) * 57.29577951308232), 0,
+					new Vector3((float)(Math.Atan2(pitchDirection.X, pitchDirection.Y) * 57.29577951308232), 0,
 						(float)(-Math.Atan2(value.X, value.Y) * 57.29577951308232));
 			}
 		}
