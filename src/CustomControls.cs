@@ -3,6 +3,7 @@ using Rage.Native;
 using System.Linq;
 using System.Windows.Forms;
 using San_Andreas_TrashMaster.Entities.Objects;
+using San_Andreas_TrashMaster.Entities.Peds;
 using San_Andreas_TrashMaster.Util;
 
 namespace San_Andreas_TrashMaster
@@ -75,7 +76,7 @@ namespace San_Andreas_TrashMaster
                                     GameControl.Aim);
                                 HasPickedTrash = true;
                                 Game.LocalPlayer.Character.Tasks.PlayAnimation(Globals.GarbageAnimationDictionary,
-                                    Globals.PickUpGarbageAnimationName, 1.0f, (AnimationFlags) 131072);
+                                    Globals.PickUpGarbageAnimationName, 1.0f, GarbageMan.SingleUpperBodyAnimationFlags);
                                 // Lets the pickup animation reach the hand before the bag is
                                 // attached. The bag may have been removed during the wait, hence
                                 // the Exists check.
@@ -121,7 +122,7 @@ namespace San_Andreas_TrashMaster
                                 // Blocks this fiber until the throw finishes, so no input is read
                                 // during the animation.
                                 Game.LocalPlayer.Character.Tasks.PlayAnimation(Globals.GarbageAnimationDictionary,
-                                    Globals.ThrowGarbageAnimationName, 1.0f, (AnimationFlags) 131072)
+                                    Globals.ThrowGarbageAnimationName, 1.0f, GarbageMan.SingleUpperBodyAnimationFlags)
                                     .WaitForCompletion();
 
                                 if (_trashBag.Exists())
@@ -149,13 +150,13 @@ namespace San_Andreas_TrashMaster
                             if (Game.LocalPlayer.Character.IsInVehicle(Globals.TruckUsed, false))
                             {
                                 // The toggle runs on a new fiber each time the key goes down, and
-                                // IsTruckBackOpen picks open or shut. Door index 5 is passed to
-                                // the door natives, and hazard lights mirror the state.
+                                // IsTruckBackOpen picks open or shut, and hazard lights mirror
+                                // the state.
                                 GameFiber.StartNew(delegate
                                 {
                                     if (!IsTruckBackOpen)
                                     {
-                                        NativeFunction.CallByName<uint>("SET_VEHICLE_DOOR_OPEN", Globals.TruckUsed, 5,
+                                        NativeFunction.CallByName<uint>("SET_VEHICLE_DOOR_OPEN", Globals.TruckUsed, Routes.Route.TruckBackDoorIndex,
                                             false,
                                             false);
                                         Globals.TruckUsed.IndicatorLightsStatus =
@@ -164,7 +165,7 @@ namespace San_Andreas_TrashMaster
                                     }
                                     else if (IsTruckBackOpen)
                                     {
-                                        NativeFunction.CallByName<uint>("SET_VEHICLE_DOOR_SHUT", Globals.TruckUsed, 5,
+                                        NativeFunction.CallByName<uint>("SET_VEHICLE_DOOR_SHUT", Globals.TruckUsed, Routes.Route.TruckBackDoorIndex,
                                             false);
                                         Globals.TruckUsed.IndicatorLightsStatus = VehicleIndicatorLightsStatus.Off;
                                         IsTruckBackOpen = false;

@@ -20,7 +20,7 @@ namespace San_Andreas_TrashMaster.Routes
     /// </summary>
     public class Route
     {
-        private const int TruckBackDoorIndex = 5;
+        public const int TruckBackDoorIndex = 5;
 
         public List<Stop> Stops;
         public int MoneyPerHour;

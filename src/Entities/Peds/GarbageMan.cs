@@ -15,7 +15,7 @@ namespace San_Andreas_TrashMaster.Entities.Peds
         /// <summary>
         /// Raw flag value passed as-is for the pickup and throw animations.
         /// </summary>
-        private static readonly AnimationFlags SingleUpperBodyAnimationFlags = (AnimationFlags)131072;
+        public static readonly AnimationFlags SingleUpperBodyAnimationFlags = (AnimationFlags)131072;
 
         public bool HasPickedTrash;
 
