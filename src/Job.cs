@@ -82,8 +82,8 @@ namespace San_Andreas_TrashMaster
                     titleColor++;
                     baseColor++;
 
-                    if (titleColor > 0 && titleColor < 255) title.Color = Color.FromArgb((byte)titleColor, Color.White);
-                    if (baseColor > 0 && baseColor < 255) base_name.Color = Color.FromArgb((byte)baseColor, 0, 119, 255);
+                    if (titleColor > 0 && titleColor < 255) title.Color = Color.FromArgb(titleColor, Color.White);
+                    if (baseColor > 0 && baseColor < 255) base_name.Color = Color.FromArgb(baseColor, 0, 119, 255);
 
                     title.Draw();
                     base_name.Draw();
@@ -241,8 +241,8 @@ namespace San_Andreas_TrashMaster
                     titleColor++;
                     baseColor++;
 
-                    if (titleColor > 0 && titleColor < 255) title.Color = Color.FromArgb((byte)titleColor, Color.White);
-                    if (baseColor > 0 && baseColor < 255) by_lorrono.Color = Color.FromArgb((byte)baseColor, 0, 119, 255);
+                    if (titleColor > 0 && titleColor < 255) title.Color = Color.FromArgb(titleColor, Color.White);
+                    if (baseColor > 0 && baseColor < 255) by_lorrono.Color = Color.FromArgb(baseColor, 0, 119, 255);
 
                     title.Draw();
                     by_lorrono.Draw();

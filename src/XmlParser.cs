@@ -12,14 +12,11 @@ namespace San_Andreas_TrashMaster
         private static readonly string sPath = "Plugins/SanAndreasTrashMaster/";
         public static List<T> LoadListFromXML<T>(string fileName)
         {
-            var returnList = new List<T>();
             var serializer = new XmlSerializer(typeof(List<T>));
             using (TextReader fileStream = new StreamReader(sPath + fileName + ".xml"))
             {
-                returnList = new List<T>();
-                returnList = (List<T>)serializer.Deserialize(fileStream);
+                return (List<T>)serializer.Deserialize(fileStream);
             }
-            return returnList;
         }
         public static void SaveToXML<T>(T objectToSave, string fileName)
         {

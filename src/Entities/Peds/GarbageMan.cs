@@ -70,8 +70,6 @@ namespace San_Andreas_TrashMaster.Entities.Peds
             }
         }
 
-        public object BoneId { get; private set; }
-
         /// <summary>
         /// Only one helper throws at a time, shared through Globals.IsSomeoneDroppingTrash. Others
         /// wait within 3 units of the drop point behind the truck, then walk the last stretch.
